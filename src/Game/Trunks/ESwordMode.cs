@@ -1,0 +1,9 @@
+namespace NS_Trunks
+{
+    public enum ESwordMode
+    {
+        NORMAL,
+        LIGHT,
+        HOPE
+    }
+}
