@@ -119,7 +119,7 @@ public static class Game
                 break;
             case "active":
                 Transform found = MainPlugin.FindTransformRecursive(s_player.transform, words[1])
-                    ?? Engine.Objects.First(o => o.name == words[1] || o.name == words[1] + "(Clone)").transform;
+                    ?? Engine.Objects.First(o => o.transform.parent == null && (o.name == words[1] || o.name == words[1] + "(Clone)")).transform;
                 Console.WriteLine($"{words[1]} active = {found.gameObject.activeSelf}");
                 break;
             case "print":
