@@ -196,8 +196,6 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
 
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
 
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
