@@ -3,6 +3,7 @@
 // family's variants, SkillDef (virtual CanExecute/OnExecute), SkillLocator.
 using System;
 using EntityStates;
+using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -109,7 +110,6 @@ namespace RoR2
 
 namespace EntityStates
 {
-    using RoR2;
 
     public enum InterruptPriority
     {
