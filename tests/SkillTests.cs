@@ -76,16 +76,30 @@ namespace Trunks.Tests
         [Fact]
         public void SwiftMassacreHidesStrikesEachTargetAndComesBack()
         {
-            string output = Play("ki 1000\nspawn enemy 0 0 6\nspawn enemy 2 0 8\npress skill4\nwait 3\nprint");
+            // The full 100 ki pays for it and leaves none: the skill still runs.
+            string output = Play("spawn enemy 0 0 6\nspawn enemy 2 0 8\npress skill4\nwait 3\nprint");
 
             Assert.InRange(TimeOf(output, "Trunks: body hidden"), 0.3f, 0.4f);
             Assert.Contains("Trunks: buff HiddenInvincibility 2.6s", output);
             Assert.Contains("Lemurian2: stunned", output);
-            // 7 strikes on the first target, 4 on the second: 1400% + 120% for each one after the first.
-            Assert.Contains("Lemurian1: takes 254.4 damage from Trunks", output);
-            Assert.Contains("Lemurian2: takes 211.2 damage from Trunks", output);
+            // 6 strikes (12 over 2 targets) on the first target, then the 5 left on the second: 1400% + 120% for each
+            // one after the first.
+            Assert.Contains("Lemurian1: takes 240.0 damage from Trunks", output);
+            Assert.Contains("Lemurian2: takes 225.6 damage from Trunks", output);
             Assert.Contains("Trunks: body shown", output);
+            Assert.Contains("ki 0/100", output);
             Assert.Contains("position (0.00, 0.00, 0.00)", output);
+        }
+
+        [Fact]
+        public void SwiftMassacreGoesOnToTheNextTargetWhenOneDiesUnderItsStrikes()
+        {
+            // The Heat Dome beam, still firing, kills Lemurian1 while the strikes are on it.
+            string output = Play("ki 1000\nspawn enemy 0 0 2 1000\nspawn enemy 0 0 10\ntransform Super Saiyan 3\nwait 2.5\nhold Q\nwait 1.7\nrelease Q\nwait 0.1\npress skill4\nwait 3");
+
+            Assert.True(TimeOf(output, "Lemurian1: dies") < TimeOf(output, "Trunks: body shown"));
+            // 6 strikes on Lemurian2 after Lemurian1 is gone: 2000%.
+            Assert.Contains("Lemurian2: takes 456.0 damage from Trunks", output);
         }
 
         [Fact]

@@ -242,7 +242,7 @@ namespace NS_Trunks
                                     m_targetIncremented = true;
                                     GetNetworkHandler().PlaySoundNetworked(gameObject, NS_KingModUtilities.BaseSounds.dodges, 100);
                                 }
-                                if (m_numberOfAttacksHit > m_numberOfAttacksPerTarget)
+                                if (m_numberOfAttacksHit >= m_numberOfAttacksPerTarget)
                                 {
                                     m_enemyList.RemoveAt(0);
                                     m_numberOfAttacksHit = 0;
@@ -258,6 +258,8 @@ namespace NS_Trunks
                             else
                             {
                                 m_enemyList.RemoveAt(0);
+                                m_numberOfAttacksHit = 0;
+                                m_targetIncremented = false;
                             }
                         }
                     }
@@ -281,7 +283,7 @@ namespace NS_Trunks
             {
                 GetKiHandler().AddCurrentKi((0f - 80f) * Time.deltaTime);
             }
-            if (base.fixedAge > GetTotalDuration() || ((base.fixedAge > 0.3f && (m_enemyList.Count == 0 || !m_successfulStart)) || GetKiHandler().GetCurrentKi() == 0f || (m_bonusDuration > 0f && !base.inputBank.skill4.down)))
+            if (base.fixedAge > GetTotalDuration() || ((base.fixedAge > 0.3f && (m_enemyList.Count == 0 || !m_successfulStart)) || (m_bonusDuration > 0f && GetKiHandler().GetCurrentKi() == 0f) || (m_bonusDuration > 0f && !base.inputBank.skill4.down)))
             {
                 m_attackingComplete = true;
                 OnSkillEnd();
