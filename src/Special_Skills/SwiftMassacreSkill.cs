@@ -283,7 +283,7 @@ namespace NS_Trunks
             {
                 GetKiHandler().AddCurrentKi((0f - 80f) * Time.deltaTime);
             }
-            if (base.fixedAge > GetTotalDuration() || ((base.fixedAge > 0.3f && (m_enemyList.Count == 0 || !m_successfulStart)) || (m_bonusDuration > 0f && GetKiHandler().GetCurrentKi() == 0f) || (m_bonusDuration > 0f && !base.inputBank.skill4.down)))
+            if (base.fixedAge > GetTotalDuration() || ((base.fixedAge > 0.3f && (m_enemyList.Count == 0 || !m_successfulStart)) || (m_bonusDuration > 0f && (GetKiHandler().GetCurrentKi() == 0f || !base.inputBank.skill4.down))))
             {
                 m_attackingComplete = true;
                 OnSkillEnd();
