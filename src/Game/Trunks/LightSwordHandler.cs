@@ -122,7 +122,7 @@ namespace NS_Trunks
                 }
                 else
                 {
-                    AddLightCharge(-100);
+                    AddLightCharge(-m_maxLightCharge);
                 }
             }
 

@@ -15,15 +15,15 @@ namespace NS_Trunks
                     return ChangeTheFutureSkill.SkillName;
                 case "TSuperSaiyan3":
                 case "TAscendedSuperSaiyan":
-                    return "Heat Dome Attack";
+                    return HeatDomeAttackSkill.SkillName;
                 case "TUltraSuperSaiyan":
-                    return "Inexperienced Power Up";
+                    return PowerUpSkill.SkillName;
                 case "TSuperSaiyan2":
-                    return "Masenko";
+                    return MasenkoSkill.SkillName;
                 case "TSuperSaiyanBlue3":
                 case "TSuperSaiyanBlue":
                 case "TSuperSaiyanRage":
-                    return "Sword Of Hope";
+                    return SwordOfHopeSkill.SkillName;
                 default:
                     return "None";
             }

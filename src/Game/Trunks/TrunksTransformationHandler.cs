@@ -124,7 +124,7 @@ namespace NS_Trunks
 
         public override bool AdditionalCheckForUniqueTransformationSkill(string skillName)
         {
-            if(skillName == "Sword Of Hope")
+            if(skillName == SwordOfHopeSkill.SkillName)
             {
                 if(m_lightSwordHandler.GetHopeSwordActive() ||
                     (!m_lightSwordHandler.IsLightChargeFull() &&

@@ -38,7 +38,7 @@ namespace NS_Trunks
 
         public static string GetDisplayBaseDamage()
         {
-            return 17f * 100f + "";
+            return kiblastBaseDamageMult * 100f + "";
         }
 
         public override void OnEnter()
@@ -95,7 +95,7 @@ namespace NS_Trunks
         {
             GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_shiningswordslash_fireblast, 100);
             NS_KingModUtilities.MainPlugin.CreateCameraShake(base.transform.position, 0.25f, 50f, 1f, 180f, 0f, shakeDamp: true);
-            FireProjectile(ProjectileName, damageStat * 17f);
+            FireProjectile(ProjectileName, damageStat * kiblastBaseDamageMult);
             for (int i = 0; i < 9; i++)
             {
                 FireProjectile(ProjectileNameInvisibleBurn, 0f, 0f, canCrit: false);
@@ -141,7 +141,7 @@ namespace NS_Trunks
             onProjectileDestroyComponent.shakeFrequency = 180f;
             onProjectileDestroyComponent.SoundIDToPlayOnDestroy = NS_KingModUtilities.BaseSounds.explosion_0;
             onProjectileDestroyComponent.ExplosionFX = TrunksAssets.BurningAttackExplosionFX;
-            NS_KingModUtilities.MainPlugin.s_projectileRegistrationManager.InitProjectileImpactData(ref gameObject, fuseOnStick: false, 0.9f, 10f);
+            NS_KingModUtilities.MainPlugin.s_projectileRegistrationManager.InitProjectileImpactData(ref gameObject, fuseOnStick: false, ProjectileCollisionRadius, ProjectileExplosionCollisionRadius);
             NS_KingModUtilities.MainPlugin.s_projectileRegistrationManager.CreateNewProjectile(ProjectileName, DamageType.Freeze2s, gameObject, TrunksAssets.BurningAttackProjectileGO, NS_KingModUtilities.BaseAssets.BlankGO);
         }
 
@@ -152,7 +152,7 @@ namespace NS_Trunks
             onProjectileDestroyComponent.cameraShakeOnDestroy = false;
             onProjectileDestroyComponent.SoundIDToPlayOnDestroy = 0u;
             onProjectileDestroyComponent.ExplosionFX = null;
-            NS_KingModUtilities.MainPlugin.s_projectileRegistrationManager.InitProjectileImpactData(ref gameObject, fuseOnStick: false, 0.9f, 10f);
+            NS_KingModUtilities.MainPlugin.s_projectileRegistrationManager.InitProjectileImpactData(ref gameObject, fuseOnStick: false, ProjectileCollisionRadius, ProjectileExplosionCollisionRadius);
             NS_KingModUtilities.MainPlugin.s_projectileRegistrationManager.CreateNewProjectile(ProjectileNameInvisibleBurn, DamageType.Freeze2s, gameObject, NS_KingModUtilities.BaseAssets.BlankGO, NS_KingModUtilities.BaseAssets.BlankGO);
         }
     }

@@ -66,7 +66,7 @@ namespace NS_Trunks
 
             if (isAuthority && !m_powerUpGiven && fixedAge > m_timeToPowerUp)
             {
-                BonusStatBundle bundle = new BonusStatBundle(m_powerUpBSBName, TrunksAssets.Aura_PowerUp_FX, bonusStatsLifeTime + 1.5f);
+                BonusStatBundle bundle = new BonusStatBundle(m_powerUpBSBName, TrunksAssets.Aura_PowerUp_FX, bonusStatsLifeTime + m_skillDuration);
 
                 BonusStat stat = new BonusStat("damage", 0f, damageBoostMult);
                 bundle.AddBonusStat(ref stat);

@@ -36,7 +36,7 @@ namespace NS_Trunks
 
         private const float m_baseAttackTimerMax = 0.16f;
 
-        private float m_attackTimerMax = 0.16f;
+        private float m_attackTimerMax = m_baseAttackTimerMax;
 
         private float m_attackTimer = 0f;
 
@@ -83,12 +83,12 @@ namespace NS_Trunks
 
         public static string GetSkillDescription()
         {
-            return string.Format(NS_KingModUtilities.MainPlugin.CreateKiCostDescription(100f.ToString("n0")) + "\nVanish at light speed and swiftly strike nearby enemies in front dealing " + NS_KingModUtilities.MainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n" + NS_KingModUtilities.MainPlugin.ColorText("Additional Damage is dealt when the same target is hit more than once.", "#03f4fc") + "\n" + NS_KingModUtilities.MainPlugin.ColorText("Duration can be extended at the cost of ", "#03f4fc") + NS_KingModUtilities.MainPlugin.ColorText(80f.ToString("n0") + " Ki", "#03bcff") + NS_KingModUtilities.MainPlugin.ColorText(" per second!", "#03f4fc") + "\n" + NS_KingModUtilities.MainPlugin.ColorText("The number of strikes scales off attack speed.", "#999999"), Array.Empty<object>());
+            return string.Format(NS_KingModUtilities.MainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nVanish at light speed and swiftly strike nearby enemies in front dealing " + NS_KingModUtilities.MainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n" + NS_KingModUtilities.MainPlugin.ColorText("Additional Damage is dealt when the same target is hit more than once.", "#03f4fc") + "\n" + NS_KingModUtilities.MainPlugin.ColorText("Duration can be extended at the cost of ", "#03f4fc") + NS_KingModUtilities.MainPlugin.ColorText(KiDrainPerSecond.ToString("n0") + " Ki", "#03bcff") + NS_KingModUtilities.MainPlugin.ColorText(" per second!", "#03f4fc") + "\n" + NS_KingModUtilities.MainPlugin.ColorText("The number of strikes scales off attack speed.", "#999999"), Array.Empty<object>());
         }
 
         public static string GetDisplayBaseDamage()
         {
-            return 14f * 100f + "";
+            return SkillDamageMult * 100f + "";
         }
 
         private void FindMoreTargets()
@@ -114,7 +114,7 @@ namespace NS_Trunks
                 return;
             }
             m_attackTimerMax /= base.characterBody.attackSpeed;
-            m_maxNumberOfAttacks = Mathf.FloorToInt(2f / m_attackTimerMax);
+            m_maxNumberOfAttacks = Mathf.FloorToInt(SkillDuration / m_attackTimerMax);
             PlaySkillAnimation(StartAnimationStateName, 0.1f);
             m_canBeStunned = false;
         }
@@ -127,7 +127,7 @@ namespace NS_Trunks
 
         private float GetTotalDuration()
         {
-            return 2.3f + m_bonusDuration;
+            return SkillStartupTime + SkillDuration + m_bonusDuration;
         }
 
         public override void Update()
@@ -141,13 +141,13 @@ namespace NS_Trunks
             {
                 UpdateAttackingActive();
             }
-            else if (base.fixedAge > m_timeCompleted + 0.6f)
+            else if (base.fixedAge > m_timeCompleted + SkillEndDuration)
             {
                 outer.SetNextStateToMain();
             }
             if (m_stunTimer <= 0f)
             {
-                m_stunTimer = 0.8f;
+                m_stunTimer = m_stunTimerMax;
                 for (int i = 0; i < m_targetsHit; i++)
                 {
                     if (i < m_damageRequests.GetCount())
@@ -160,7 +160,7 @@ namespace NS_Trunks
             {
                 m_stunTimer -= Time.deltaTime;
             }
-            if (base.fixedAge < 0.3f || m_attackingComplete || !m_successfulStart)
+            if (base.fixedAge < SkillStartupTime || m_attackingComplete || !m_successfulStart)
             {
                 ProcessMainStateMovement();
             }
@@ -192,7 +192,7 @@ namespace NS_Trunks
 
         private void UpdateAttackingActive()
         {
-            if (base.fixedAge >= 0.3f && base.fixedAge < GetTotalDuration())
+            if (base.fixedAge >= SkillStartupTime && base.fixedAge < GetTotalDuration())
             {
                 if (!m_attackingStarted)
                 {
@@ -274,16 +274,16 @@ namespace NS_Trunks
                 FindMoreTargets();
                 if (m_enemyList.Count > 0)
                 {
-                    m_bonusDuration += 1f;
+                    m_bonusDuration += BonusSkillDuration;
                     CalculateNumberOfAttacksPerTarget();
-                    GetNetworkHandler().ApplyBuffNetworked(base.characterBody.gameObject, RoR2Content.Buffs.HiddenInvincibility.buffIndex, 1f);
+                    GetNetworkHandler().ApplyBuffNetworked(base.characterBody.gameObject, RoR2Content.Buffs.HiddenInvincibility.buffIndex, BonusSkillDuration);
                 }
             }
             if (m_bonusDuration > 0f)
             {
-                GetKiHandler().AddCurrentKi((0f - 80f) * Time.deltaTime);
+                GetKiHandler().AddCurrentKi(-KiDrainPerSecond * Time.deltaTime);
             }
-            if (base.fixedAge > GetTotalDuration() || ((base.fixedAge > 0.3f && (m_enemyList.Count == 0 || !m_successfulStart)) || (m_bonusDuration > 0f && (GetKiHandler().GetCurrentKi() == 0f || !base.inputBank.skill4.down))))
+            if (base.fixedAge > GetTotalDuration() || ((base.fixedAge > SkillStartupTime && (m_enemyList.Count == 0 || !m_successfulStart)) || (m_bonusDuration > 0f && (GetKiHandler().GetCurrentKi() == 0f || !base.inputBank.skill4.down))))
             {
                 m_attackingComplete = true;
                 OnSkillEnd();
@@ -311,7 +311,7 @@ namespace NS_Trunks
             {
                 if (i < m_damageRequests.GetCount() && (bool)m_damageRequests.AccessElement(i).hurtbox)
                 {
-                    DamageEnemy(m_damageRequests.AccessElement(i).hurtbox, 14f + (float)(m_damageRequests.AccessElement(i).timesHit - 1) * 1.2f);
+                    DamageEnemy(m_damageRequests.AccessElement(i).hurtbox, SkillDamageMult + (m_damageRequests.AccessElement(i).timesHit - 1) * SkillDamagePerExtraHitMult);
                 }
             }
             if (!m_successfulEnd)
@@ -353,7 +353,7 @@ namespace NS_Trunks
         private List<HurtBox> CollectEnemies(float radius)
         {
             List<HurtBox> list = new List<HurtBox>();
-            Vector3 position = m_startingPosition + GetAimRayDirection() * 30f / 2f;
+            Vector3 position = m_startingPosition + GetAimRayDirection() * SkillRange / 2f;
             float radius2 = radius;
             List<HurtBoxGroup> hurtBoxGroups = new List<HurtBoxGroup>();
             foreach (Collider item in Physics.OverlapSphere(position, radius2, LayerIndex.entityPrecise.mask).Where((Collider x) => x.GetComponent<HurtBox>() != null).Where((Collider x) => x.GetComponent<HurtBox>().healthComponent.alive))

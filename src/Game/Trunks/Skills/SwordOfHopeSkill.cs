@@ -34,7 +34,7 @@ namespace NS_Trunks
                 string.Format(
                 MainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\n" +
                 "With an unwavering spirit, summon the Sword of Hope\n" +
-                "Granting a bonus " + MainPlugin.ColorText(KingUtil.MultToPercent(LightSwordHandler.m_maxDamageMultBoost * 2).ToString() + "% Damage", "#E5C962") + " and " + MainPlugin.ColorText((LightSwordHandler.m_maxCritBoost * 2).ToString() + "% Critical Strike Chance", "#E5C962") + " while active." + "\n" +
+                "Granting a bonus " + MainPlugin.ColorText(KingUtil.MultToPercent(LightSwordHandler.m_maxDamageMultBoost * LightSwordHandler.m_hopeSwordMult).ToString() + "% Damage", "#E5C962") + " and " + MainPlugin.ColorText((LightSwordHandler.m_maxCritBoost * LightSwordHandler.m_hopeSwordMult).ToString() + "% Critical Strike Chance", "#E5C962") + " while active." + "\n" +
                 MainPlugin.ColorText("This skill requires ", "#03f4fc") + MainPlugin.ColorText("Light Charge ", "#097CFF") + MainPlugin.ColorText("to be full and consumes it over time", "#03f4fc")
                 );
         }
