@@ -63,7 +63,7 @@ namespace NS_Trunks
             {
                 m_hasTriggeredVoice = true;
                 GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_burningattack_ready, 100);
-                GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_burningattack_voices, BaseKiCost, keepOldPlaying: true);
+                GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_burningattack_voices, 50, keepOldPlaying: true);
             }
             if (base.isAuthority)
             {
@@ -71,7 +71,7 @@ namespace NS_Trunks
                 {
                     Vector3 aimRayDirection = GetAimRayDirection();
                     aimRayDirection = NS_KingModUtilities.MainPlugin.RotateAroundPoint(Vector3.zero, aimRayDirection, Quaternion.Euler(new Vector3(0f, 180f, 0f)));
-                    m_characterModelSwap.SetChestTargetLookAt(base.transform.position + aimRayDirection * ProjectileExplosionCollisionRadius);
+                    m_characterModelSwap.SetChestTargetLookAt(base.transform.position + aimRayDirection * 10f);
                     if (fixedAge > FireSkillTime)
                     {
                         FireProjectile();

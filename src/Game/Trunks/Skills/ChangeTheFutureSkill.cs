@@ -72,7 +72,7 @@ namespace NS_Trunks
                 m_startingDirection = GetAimRayDirectionXZ();
             }
 
-            MainPlugin.PlaySoundEvent(gameObject, BaseSounds.prepare_move_0, BaseKiCost);
+            MainPlugin.PlaySoundEvent(gameObject, BaseSounds.prepare_move_0, 100);
         }
 
         public override void FixedUpdate()
@@ -116,7 +116,7 @@ namespace NS_Trunks
                 effectLayer.OriVelocityAxis = GetAimRayDirectionXZ().normalized;
             }
 
-            GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_changethefuture_fire, BaseKiCost, false);
+            GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_changethefuture_fire, 100, false);
             GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_changethefuture_fire_voices, 70, true);
             MainPlugin.CreateCameraShake(base.transform.position, 0.75f, 50f, 2f, 180f, 0f, true);
         }
@@ -151,7 +151,7 @@ namespace NS_Trunks
                 return;
             }
 
-            GetNetworkHandler().PlaySoundNetworked(gameObject, BaseSounds.hits_large, BaseKiCost, false);
+            GetNetworkHandler().PlaySoundNetworked(gameObject, BaseSounds.hits_large, 100, false);
         }
 
         private Collider[] CollectEnemies(float radius, Vector3 position)

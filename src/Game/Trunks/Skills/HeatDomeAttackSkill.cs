@@ -129,7 +129,7 @@ namespace NS_Trunks
 
             MainPlugin.PlayVoiceSoundEvent(this.gameObject, TrunksSounds.trx_heatdomeattack_charge_voice, 50);
 
-            m_currentShake = MainPlugin.CreateCameraShake(this.transform.position, 999f, BaseKiCost, 0.2f, 180f, 0f, false);
+            m_currentShake = MainPlugin.CreateCameraShake(this.transform.position, 999f, 100f, 0.2f, 180f, 0f, false);
         }
 
 
