@@ -156,8 +156,7 @@ namespace NS_Trunks
         {
             if(IsLightChargeFull() && !m_lightSwordActive)
             {
-                System.Type st = GetEntityStateMachine().state.GetType();
-                if (st != typeof(LightSwordCutsceneState))
+                if (GetEntityStateMachine().state.GetType() != typeof(LightSwordCutsceneState))
                 {
                     LightSwordCutsceneState trunksSkill = new LightSwordCutsceneState();
                     trunksSkill.cutsceneTime = 0.75f;
@@ -170,8 +169,7 @@ namespace NS_Trunks
         {
             if (m_lightSwordActive)
             {
-                bool flag = !IsInTransformingCutscene() && !(GetEntityStateMachine().state is SwordOfHopeSkill);
-                if (flag)
+                if (!IsInTransformingCutscene() && !(GetEntityStateMachine().state is SwordOfHopeSkill))
                 {
                     AddLightCharge(-m_drainRate * Time.deltaTime);
                 }
@@ -201,15 +199,9 @@ namespace NS_Trunks
             GetComponent<BonusStatHandler>().RemoveBonusStatBundle(m_bsbName);
             return;
         }
-        private void UNetVersion()
-        {
-            return;
-        }
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            var flag = default(bool);
-            var flag2 = base.OnSerialize(writer, forceAll);
-            return (flag || flag2);
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -49,8 +49,7 @@ namespace NS_Trunks
             m_heldSword_blade.SetActive(newMode == ESwordMode.NORMAL || newMode == ESwordMode.LIGHT);
             m_heldSword_light.SetActive(newMode == ESwordMode.LIGHT);
             m_heldSword_hope.SetActive(newMode == ESwordMode.HOPE);
-            bool sheathedFlag = !IsSwordHeld();
-            OnSwordHandlingChanged(in sheathedFlag);
+            OnSwordHandlingChanged(!IsSwordHeld());
             if (IsAuthority())
             {
                 TrunksNetworkHandler tnh = GetComponent<TrunksNetworkHandler>();
@@ -77,8 +76,7 @@ namespace NS_Trunks
                 m_Sword_Sheathed.SetActive(true);
                 m_Sword_Held.SetActive(false);
             }
-            bool sheathedFlag = true;
-            OnSwordHandlingChanged(in sheathedFlag);
+            OnSwordHandlingChanged(true);
             return;
         }
 
@@ -93,8 +91,7 @@ namespace NS_Trunks
                 m_Sword_Sheathed.SetActive(false);
                 m_Sword_Held.SetActive(true);
             }
-            bool sheathedFlag = false;
-            OnSwordHandlingChanged(in sheathedFlag);
+            OnSwordHandlingChanged(false);
             return;
         }
 
@@ -154,16 +151,10 @@ namespace NS_Trunks
                 SetSwordMode(ESwordMode.HOPE);
             }
         }
-        private void UNetVersion()
-        {
-            return;
-        }
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            var flag = default(bool);
-            var flag2 = base.OnSerialize(writer, forceAll);
-            return (flag || flag2);
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -45,10 +45,6 @@ namespace NS_Trunks
             }
             return;
         }
-        private void UNetVersion()
-        {
-            return;
-        }
         protected static void InvokeCmdCmdSetSwordModeNetworked(NetworkBehaviour obj, NetworkReader reader)
         {
             if (!NetworkServer.active)
@@ -121,9 +117,7 @@ namespace NS_Trunks
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            var flag = default(bool);
-            var flag2 = base.OnSerialize(writer, forceAll);
-            return (flag || flag2);
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)

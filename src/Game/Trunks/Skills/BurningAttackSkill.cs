@@ -33,7 +33,7 @@ namespace NS_Trunks
 
         public static string GetSkillDescription()
         {
-            return string.Format(NS_KingModUtilities.MainPlugin.CreateKiCostDescription(BaseKiCost.ToString()) + "\nPerform a series of rapid arm movements, firing a flaming explosive ball of energy! \nExplodes on hit, Dealing " + NS_KingModUtilities.MainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n", Array.Empty<object>());
+            return NS_KingModUtilities.MainPlugin.CreateKiCostDescription(BaseKiCost.ToString()) + "\nPerform a series of rapid arm movements, firing a flaming explosive ball of energy! \nExplodes on hit, Dealing " + NS_KingModUtilities.MainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n";
         }
 
         public static string GetDisplayBaseDamage()

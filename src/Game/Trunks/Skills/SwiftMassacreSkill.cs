@@ -83,7 +83,7 @@ namespace NS_Trunks
 
         public static string GetSkillDescription()
         {
-            return string.Format(NS_KingModUtilities.MainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nVanish at light speed and swiftly strike nearby enemies in front dealing " + NS_KingModUtilities.MainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n" + NS_KingModUtilities.MainPlugin.ColorText("Additional Damage is dealt when the same target is hit more than once.", "#03f4fc") + "\n" + NS_KingModUtilities.MainPlugin.ColorText("Duration can be extended at the cost of ", "#03f4fc") + NS_KingModUtilities.MainPlugin.ColorText(KiDrainPerSecond.ToString("n0") + " Ki", "#03bcff") + NS_KingModUtilities.MainPlugin.ColorText(" per second!", "#03f4fc") + "\n" + NS_KingModUtilities.MainPlugin.ColorText("The number of strikes scales off attack speed.", "#999999"), Array.Empty<object>());
+            return NS_KingModUtilities.MainPlugin.CreateKiCostDescription(BaseKiCost.ToString("n0")) + "\nVanish at light speed and swiftly strike nearby enemies in front dealing " + NS_KingModUtilities.MainPlugin.CreateDamageDescription(GetDisplayBaseDamage()) + "!\n" + NS_KingModUtilities.MainPlugin.ColorText("Additional Damage is dealt when the same target is hit more than once.", "#03f4fc") + "\n" + NS_KingModUtilities.MainPlugin.ColorText("Duration can be extended at the cost of ", "#03f4fc") + NS_KingModUtilities.MainPlugin.ColorText(KiDrainPerSecond.ToString("n0") + " Ki", "#03bcff") + NS_KingModUtilities.MainPlugin.ColorText(" per second!", "#03f4fc") + "\n" + NS_KingModUtilities.MainPlugin.ColorText("The number of strikes scales off attack speed.", "#999999");
         }
 
         public static string GetDisplayBaseDamage()
@@ -101,7 +101,7 @@ namespace NS_Trunks
             base.OnEnter();
             m_swordHandler = GetComponent<SwordHandler>();
             m_lightSwordHandler = GetComponent<LightSwordHandler>();
-            if ((bool)m_swordHandler)
+            if (m_swordHandler)
             {
                 m_swordHandler.HoldSword();
             }
@@ -206,7 +206,7 @@ namespace NS_Trunks
                         if (m_enemyList.Count > 0)
                         {
                             HurtBox hurtBox = m_enemyList[0];
-                            if ((bool)hurtBox && hurtBox.healthComponent.alive)
+                            if (hurtBox && hurtBox.healthComponent.alive)
                             {
                                 base.characterMotor.Motor.SetPosition(hurtBox.transform.position, !NS_KingModUtilities.MainPlugin.IsInStage("bazaar"));
                                 Wave waveStruct_ = default(Wave);
@@ -248,7 +248,7 @@ namespace NS_Trunks
                                     m_numberOfAttacksHit = 0;
                                     m_targetIncremented = false;
                                 }
-                                if ((bool)m_lightSwordHandler)
+                                if (m_lightSwordHandler)
                                 {
                                     m_lightSwordHandler.BoostLightCharge_Minor();
                                 }
@@ -293,7 +293,7 @@ namespace NS_Trunks
         public override void OnExit()
         {
             base.OnExit();
-            if ((bool)m_swordHandler)
+            if (m_swordHandler)
             {
                 if (!base.isAuthority || m_successfulStart)
                 {
@@ -309,7 +309,7 @@ namespace NS_Trunks
             }
             for (int i = 0; i < m_targetsHit; i++)
             {
-                if (i < m_damageRequests.GetCount() && (bool)m_damageRequests.AccessElement(i).hurtbox)
+                if (i < m_damageRequests.GetCount() && m_damageRequests.AccessElement(i).hurtbox)
                 {
                     DamageEnemy(m_damageRequests.AccessElement(i).hurtbox, SkillDamageMult + (m_damageRequests.AccessElement(i).timesHit - 1) * SkillDamagePerExtraHitMult);
                 }
@@ -354,12 +354,11 @@ namespace NS_Trunks
         {
             List<HurtBox> list = new List<HurtBox>();
             Vector3 position = m_startingPosition + GetAimRayDirection() * SkillRange / 2f;
-            float radius2 = radius;
             List<HurtBoxGroup> hurtBoxGroups = new List<HurtBoxGroup>();
-            foreach (Collider item in Physics.OverlapSphere(position, radius2, LayerIndex.entityPrecise.mask).Where((Collider x) => x.GetComponent<HurtBox>() != null).Where((Collider x) => x.GetComponent<HurtBox>().healthComponent.alive))
+            foreach (Collider item in Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask).Where((Collider x) => x.GetComponent<HurtBox>() != null).Where((Collider x) => x.GetComponent<HurtBox>().healthComponent.alive))
             {
                 HurtBox component = item.GetComponentInChildren<HurtBox>();
-                if ((bool)component && !(component.healthComponent == base.healthComponent) && hurtBoxGroups.Where((HurtBoxGroup x) => x == component.hurtBoxGroup).Count() <= 0 && (component.teamIndex != base.teamComponent.teamIndex || FriendlyFireManager.friendlyFireMode != FriendlyFireManager.FriendlyFireMode.Off))
+                if (component && !(component.healthComponent == base.healthComponent) && hurtBoxGroups.Where((HurtBoxGroup x) => x == component.hurtBoxGroup).Count() <= 0 && (component.teamIndex != base.teamComponent.teamIndex || FriendlyFireManager.friendlyFireMode != FriendlyFireManager.FriendlyFireMode.Off))
                 {
                     hurtBoxGroups.Add(component.hurtBoxGroup);
                     list.Add(component);
@@ -370,7 +369,7 @@ namespace NS_Trunks
 
         private void StunEnemy(HurtBox hurtBox)
         {
-            if ((bool)hurtBox && hurtBox.healthComponent.alive)
+            if (hurtBox && hurtBox.healthComponent.alive)
             {
                 DamageInfo damageInfo = new DamageInfo();
                 damageInfo.damage = 0f;
@@ -385,7 +384,7 @@ namespace NS_Trunks
 
         private void DamageEnemy(HurtBox hurtBox, float damageMulti, float coeff = 1f)
         {
-            if ((bool)hurtBox && hurtBox.healthComponent.alive)
+            if (hurtBox && hurtBox.healthComponent.alive)
             {
                 DamageInfo damageInfo = new DamageInfo();
                 damageInfo.damage = damageStat * damageMulti;
