@@ -138,11 +138,11 @@ namespace NS_Trunks
             m_lightSwordActive = true;
             m_swordHandler.SetSwordMode(ESwordMode.LIGHT);
             AddCharacterBuffs();
-            var co = m_swordHandler.GetHeldSwordGO().transform;
+            var heldSwordTransform = m_swordHandler.GetHeldSwordGO().transform;
             GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_lightsword_activate);
-            GetNetworkHandler().SpawnFXNetworked(TrunksAssets.LightSwordActivation, co.position, Quaternion.identity, 2f);
-            GameObject vfx_go = MainPlugin.SpawnFX(TrunksAssets.LightSwordActivation, co.position, Quaternion.identity, 2f);
-            vfx_go.transform.SetParent(co, true);
+            GetNetworkHandler().SpawnFXNetworked(TrunksAssets.LightSwordActivation, heldSwordTransform.position, Quaternion.identity, 2f);
+            GameObject vfx_go = MainPlugin.SpawnFX(TrunksAssets.LightSwordActivation, heldSwordTransform.position, Quaternion.identity, 2f);
+            vfx_go.transform.SetParent(heldSwordTransform, true);
         }
         public void ActivateSwordOfHope()
         {
@@ -158,9 +158,9 @@ namespace NS_Trunks
             {
                 if (GetEntityStateMachine().state.GetType() != typeof(LightSwordCutsceneState))
                 {
-                    LightSwordCutsceneState trunksSkill = new LightSwordCutsceneState();
-                    trunksSkill.cutsceneTime = 0.75f;
-                    GetEntityStateMachine().SetState(trunksSkill);
+                    LightSwordCutsceneState cutsceneState = new LightSwordCutsceneState();
+                    cutsceneState.cutsceneTime = 0.75f;
+                    GetEntityStateMachine().SetState(cutsceneState);
                 }
             }
         }

@@ -31,11 +31,11 @@ namespace NS_Trunks
 
         public override TModifier GetTransformationModifier()
         {
-            TModifier m = base.GetTransformationModifier();
+            TModifier modifier = base.GetTransformationModifier();
             //We want less damage
-            m.AddElement("m_damagePercentBonus", -KingUtil.PercentToMult(10f));
-            m.AddElement("m_totalMasteryLevelsToUnlock", 0f, 1.1f);
-            return m;
+            modifier.AddElement("m_damagePercentBonus", -KingUtil.PercentToMult(10f));
+            modifier.AddElement("m_totalMasteryLevelsToUnlock", 0f, 1.1f);
+            return modifier;
         }
     }
 }

@@ -66,8 +66,8 @@ namespace NS_Trunks
         private void TriggerSuperSaiyanRageCutscene(MainTransformationState mTState, int tIndex)
         {
 
-            float allToGodCutsceneTime = 7.5f;
-            float TgSkillThird = 4.5f;
+            float cutsceneTime = 7.5f;
+            float transformTime = 4.5f;
 
             if (mTState != null)
             {
@@ -81,11 +81,11 @@ namespace NS_Trunks
                 }
                 GetNetworkHandler().PlaySoundNetworked(gameObject, BaseSounds.prepare_move_0);
                 GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_transformation_ssrg_cutscene);
-                GetNetworkHandler().ApplyBuffNetworked(GetCharacterBody().gameObject, RoR2Content.Buffs.Immune.buffIndex, allToGodCutsceneTime + 2f);
+                GetNetworkHandler().ApplyBuffNetworked(GetCharacterBody().gameObject, RoR2Content.Buffs.Immune.buffIndex, cutsceneTime + 2f);
                 GetNetworkHandler().PlaySoundNetworked(gameObject, BaseSounds.rumble);
                 Invoke("FakeTransformToSuperSaiyan", 2f);
-                Invoke("FakeTransformationSound", TgSkillThird);
-                Invoke("DelayedCutsceneTransformInto", TgSkillThird);
+                Invoke("FakeTransformationSound", transformTime);
+                Invoke("DelayedCutsceneTransformInto", transformTime);
             }
             Wave wave = new Wave
             {
@@ -93,13 +93,13 @@ namespace NS_Trunks
                 frequency = 180f,
                 cycleOffset = 0f
             };
-            ShakeEmitter.CreateSimpleShakeEmitter(transform.position, wave, allToGodCutsceneTime - 0.65f, 200f, false);
+            ShakeEmitter.CreateSimpleShakeEmitter(transform.position, wave, cutsceneTime - 0.65f, 200f, false);
             if (GetCharacterDirection() != null)
             {
                 GetNetworkHandler().PlayAnimationNetworked(GetCharacterDirection(), "SuperSaiyanRage_Transform", 0.15f);
             }
             TransformationCutsceneState cutsceneState = new TransformationCutsceneState();
-            cutsceneState.cutsceneTime = allToGodCutsceneTime;
+            cutsceneState.cutsceneTime = cutsceneTime;
             cutsceneState.forceToGround = true;
             cutsceneState.OnExit_Delegate += OnSuperSaiyanRageCutsceneEnd;
             GetEntityStateMachine().SetState(cutsceneState);

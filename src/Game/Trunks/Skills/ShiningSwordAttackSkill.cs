@@ -78,10 +78,10 @@ namespace NS_Trunks {
                 
                 GetNetworkHandler().ApplyBuffNetworked(characterBody.gameObject, RoR2Content.Buffs.Immune.buffIndex, m_dashTime);
 
-                BonusStatBundle chargeDamage_stealth_bsb = new BonusStatBundle(m_bsbName, null, 0f);
-                BonusStat hopeDamage_wave_bs1 = new BonusStat("armor", m_baseArmorAdd, 0f);
-                chargeDamage_stealth_bsb.AddBonusStat(ref hopeDamage_wave_bs1);
-                GetBonusStatHandler().AddBonusStatBundle(chargeDamage_stealth_bsb);
+                BonusStatBundle bonusStatBundle = new BonusStatBundle(m_bsbName, null, 0f);
+                BonusStat bonusStat = new BonusStat("armor", m_baseArmorAdd, 0f);
+                bonusStatBundle.AddBonusStat(ref bonusStat);
+                GetBonusStatHandler().AddBonusStatBundle(bonusStatBundle);
             }
             else {
                 if (m_swordHandler != null) {
@@ -266,7 +266,7 @@ namespace NS_Trunks {
         }
 
         private bool ApplyDamage(float collisionRadius, float damageMult, uint hitSoundID, bool showSwingFX) {
-            var flag = false;
+            var damageApplied = false;
 
             //of you want to spawn a little swing fx
             if (showSwingFX) {
@@ -276,8 +276,8 @@ namespace NS_Trunks {
                 Vector3 origin = transform.position;
                 Quaternion quaternion = Quaternion.LookRotation(aimDir, Vector3.up) * Quaternion.Euler(0, 0, UnityEngine.Random.Range(0, 360));
 
-                var g = MainPlugin.SpawnFX(BaseAssets.PrimaryAttackFX, origin, quaternion, 2f);
-                g.transform.SetParent(transform);
+                var swingFX = MainPlugin.SpawnFX(BaseAssets.PrimaryAttackFX, origin, quaternion, 2f);
+                swingFX.transform.SetParent(transform);
             }
 
             //collect and deal damage
@@ -285,10 +285,10 @@ namespace NS_Trunks {
 
             if (ColliderDamage(array, damageMult, groundedCoef)) {
                 MainPlugin.PlaySoundEvent(characterBody.gameObject, hitSoundID, 100);
-                flag = true;
+                damageApplied = true;
             }
 
-            return flag;
+            return damageApplied;
         }
 
         private Collider[] CollectEnemies(float radius, Vector3 position, float maxYDiff) {
@@ -296,10 +296,10 @@ namespace NS_Trunks {
         }
 
         private bool ColliderDamage(Collider[] array, float damageMulti, float coeff) {
-            var HurtBoxes = array.Where(x => x.GetComponent<HurtBox>() != null);
+            var hurtBoxes = array.Where(x => x.GetComponent<HurtBox>() != null);
 
             List<HurtBoxGroup> list = new List<HurtBoxGroup>();
-            foreach (Collider collider in HurtBoxes) {
+            foreach (Collider collider in hurtBoxes) {
                 HurtBox hurtBox = collider.GetComponentInChildren<HurtBox>();
                 if (hurtBox == null || hurtBox.healthComponent == healthComponent) {
                     continue;

@@ -209,22 +209,22 @@ namespace NS_Trunks
                             if (hurtBox && hurtBox.healthComponent.alive)
                             {
                                 base.characterMotor.Motor.SetPosition(hurtBox.transform.position, !NS_KingModUtilities.MainPlugin.IsInStage("bazaar"));
-                                Wave waveStruct_ = default(Wave);
-                                waveStruct_.amplitude = 0.1f;
-                                waveStruct_.frequency = 50f;
-                                waveStruct_.cycleOffset = 0f;
-                                ShakeEmitter.CreateSimpleShakeEmitter(base.transform.position, waveStruct_, 0.1f, 50f, amplitudeTimeDecay: true);
+                                Wave wave = default(Wave);
+                                wave.amplitude = 0.1f;
+                                wave.frequency = 50f;
+                                wave.cycleOffset = 0f;
+                                ShakeEmitter.CreateSimpleShakeEmitter(base.transform.position, wave, 0.1f, 50f, amplitudeTimeDecay: true);
                                 GetNetworkHandler().SpawnFXNetworked(NS_KingModUtilities.BaseAssets.HitFX, hurtBox.transform.position, Quaternion.identity, 1f, -1f, sendOverNetwork: false);
                                 NS_KingModUtilities.MainPlugin.SpawnFX(NS_KingModUtilities.BaseAssets.HitFX, hurtBox.transform.position, Quaternion.identity, 1f);
-                                float num = UnityEngine.Random.Range(0, 360);
-                                GetNetworkHandler().SpawnFXNetworked(NS_KingModUtilities.BaseAssets.PrimaryAttackFX, hurtBox.transform.position, Quaternion.Euler(num, num, num), 1f, -1f, sendOverNetwork: false);
-                                NS_KingModUtilities.MainPlugin.SpawnFX(NS_KingModUtilities.BaseAssets.PrimaryAttackFX, hurtBox.transform.position, Quaternion.Euler(num, num, num), 1f);
+                                float randomAngle = UnityEngine.Random.Range(0, 360);
+                                GetNetworkHandler().SpawnFXNetworked(NS_KingModUtilities.BaseAssets.PrimaryAttackFX, hurtBox.transform.position, Quaternion.Euler(randomAngle, randomAngle, randomAngle), 1f, -1f, sendOverNetwork: false);
+                                NS_KingModUtilities.MainPlugin.SpawnFX(NS_KingModUtilities.BaseAssets.PrimaryAttackFX, hurtBox.transform.position, Quaternion.Euler(randomAngle, randomAngle, randomAngle), 1f);
                                 GetNetworkHandler().PlaySoundNetworked(gameObject, TrunksSounds.trx_sword_hits, 100);
                                 m_numberOfAttacksHit++;
                                 if (m_damageRequests != null)
                                 {
-                                    int num2 = m_damageRequests.FindFirstElementIndex((DamageRequest x) => x.hurtbox.hurtBoxGroup == hurtBox.hurtBoxGroup);
-                                    if (num2 == -1)
+                                    int requestIndex = m_damageRequests.FindFirstElementIndex((DamageRequest x) => x.hurtbox.hurtBoxGroup == hurtBox.hurtBoxGroup);
+                                    if (requestIndex == -1)
                                     {
                                         DamageRequest damageRequest = default(DamageRequest);
                                         damageRequest.hurtbox = hurtBox;
@@ -233,7 +233,7 @@ namespace NS_Trunks
                                     }
                                     else
                                     {
-                                        m_damageRequests.AccessElement(num2).timesHit++;
+                                        m_damageRequests.AccessElement(requestIndex).timesHit++;
                                     }
                                 }
                                 if (!m_targetIncremented)

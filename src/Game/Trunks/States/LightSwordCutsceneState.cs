@@ -11,7 +11,7 @@ namespace NS_Trunks {
 
         private const string m_animState = "LightSwordActivation";
         private float m_lightSwordTriggerTime = 0.1f;
-        private bool m_triggerdLightSword;
+        private bool m_triggeredLightSword;
 
         public override void OnEnter() {
             base.OnEnter();
@@ -52,10 +52,10 @@ namespace NS_Trunks {
                     SetCameraPosition(Vector3.Lerp(cameraTargetParams.cameraParams.standardLocalCameraPos, new Vector3(0, -1.5f, -3.5f), Time.deltaTime * 1.5f));
                 }
 
-                if (!m_triggerdLightSword && fixedAge > m_lightSwordTriggerTime) {
+                if (!m_triggeredLightSword && fixedAge > m_lightSwordTriggerTime) {
                     
                     GetComponent<LightSwordHandler>().ActivateLightSword();
-                    m_triggerdLightSword = true;
+                    m_triggeredLightSword = true;
                 }
             }
         }
