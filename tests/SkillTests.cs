@@ -4,7 +4,7 @@ using static Trunks.Tests.GameSession;
 
 namespace Trunks.Tests
 {
-    // Jobs 6 to 10: the skills of Trunks' four slots.
+    // The skills of Trunks' four slots.
     public class SkillTests
     {
         [Fact]

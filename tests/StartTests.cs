@@ -3,7 +3,7 @@ using static Trunks.Tests.GameSession;
 
 namespace Trunks.Tests
 {
-    // Jobs 1 and 2: the start, character select and skins.
+    // The start, character select and skins.
     public class StartTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using static Trunks.Tests.GameSession;
 
 namespace Trunks.Tests
 {
-    // Jobs 3, 4 and 5: sword handling, sword mode sync, the Light Sword.
+    // Sword handling, sword mode sync, the Light Sword.
     public class SwordTests
     {
         [Fact]

@@ -4,7 +4,7 @@ using static Trunks.Tests.GameSession;
 
 namespace Trunks.Tests
 {
-    // Jobs 11 to 16: transformations and the unique skills; job 17: the duo skill.
+    // Transformations, the unique skills and the duo skill.
     public class TransformationTests
     {
         [Fact]
