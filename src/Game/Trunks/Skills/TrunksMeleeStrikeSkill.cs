@@ -62,9 +62,9 @@ namespace NS_Trunks {
 
         protected override string ConstructMeleeAttackAnimName(int num) {
             if (num < 10) {
-                return string.Format("TRX_BAS_BONE|TRX_BAS_BONE|TRX_ATC_00{0}|Base Layer", num, num);
+                return string.Format("TRX_BAS_BONE|TRX_BAS_BONE|TRX_ATC_00{0}|Base Layer", num);
             } else {
-                return string.Format("TRX_BAS_BONE|TRX_BAS_BONE|TRX_ATC_0{0}|Base Layer", num, num);
+                return string.Format("TRX_BAS_BONE|TRX_BAS_BONE|TRX_ATC_0{0}|Base Layer", num);
             }
         }
 
