@@ -12,7 +12,12 @@ namespace Trunks.Tests
         [Fact]
         public void SwordSkillDrawsTheSwordAndTheModesShowTheirPartsAndTrail()
         {
+            // A respawn leaves no trail of the old body behind; Keypad keys do nothing outside debug mode.
             string output = Play(@"
+                skin 1
+                press Keypad2
+                get SwordHandler GetSwordMode
+                debug on
                 active Hold_Sword_Position
                 hold skill1
                 wait 0.2
@@ -35,6 +40,7 @@ namespace Trunks.Tests
                 active Hold_Sword_Position
                 active hope_sword_trail");
 
+            Assert.Contains("SwordHandler.GetSwordMode = NORMAL", output);
             Assert.Contains("Hold_Sword_Position active = False\n", output);
             Assert.Contains("Trunks: sound trx_unsheathe_sword", output);
             Assert.Contains("Hold_Sword_Position active = True\nSheathe_Sword_Position active = False\ndefault_sword_trail active = True\n", output);
@@ -47,7 +53,7 @@ namespace Trunks.Tests
         [Fact]
         public void SwordModeOfTheClientReachesTheServerAndTheOtherClient()
         {
-            string output = Play("net\npress Keypad2\nget server SwordHandler GetSwordMode\nget other SwordHandler GetSwordMode\npress Keypad3\nget other SwordHandler GetSwordMode");
+            string output = Play("net\ndebug on\npress Keypad2\nget server SwordHandler GetSwordMode\nget other SwordHandler GetSwordMode\npress Keypad3\nget other SwordHandler GetSwordMode");
 
             Assert.Contains("Trunks (server): SwordHandler.GetSwordMode = LIGHT", output);
             Assert.Contains("Trunks (other client): SwordHandler.GetSwordMode = LIGHT", output);

@@ -138,18 +138,26 @@ namespace NS_Trunks
         protected override void InternalUpdate()
         {
             OnUpdateSwordTrails();
-            if(Input.GetKeyDown(KeyCode.Keypad1))
+            if (MainPlugin.DEBUG_MODE && IsAuthority() && Input.GetKeyDown(KeyCode.Keypad1))
             {
                 SetSwordMode(ESwordMode.NORMAL);
             }
-            if (Input.GetKeyDown(KeyCode.Keypad2))
+            if (MainPlugin.DEBUG_MODE && IsAuthority() && Input.GetKeyDown(KeyCode.Keypad2))
             {
                 SetSwordMode(ESwordMode.LIGHT);
             }
-            if (Input.GetKeyDown(KeyCode.Keypad3))
+            if (MainPlugin.DEBUG_MODE && IsAuthority() && Input.GetKeyDown(KeyCode.Keypad3))
             {
                 SetSwordMode(ESwordMode.HOPE);
             }
+        }
+
+        private void OnDestroy()
+        {
+            Destroy(m_defaultSwordTrail);
+            Destroy(m_lightSwordTrail);
+            Destroy(m_hopeSwordTrail);
+            return;
         }
 
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
